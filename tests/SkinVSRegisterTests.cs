@@ -59,9 +59,10 @@ namespace Sunisoft.IrisSkin
 		[Fact]
 		public void UnregisterReportsErrorBetweenStartAndFinish()
 		{
-			string[] lines = Run("/u", false).Trim().Split('\n');
+			string output = Run("/u", false).Trim();
+			string[] lines = output.Split('\n');
 			Assert.StartsWith("Unregistering", lines[0]);
-			Assert.Contains("Error when remove component from toolbox window", string.Join("\n", lines));
+			Assert.Contains("Error when remove component from toolbox window", output);
 			Assert.Equal("Unregistering finished", lines[lines.Length - 1].Trim());
 		}
 	}
