@@ -46,6 +46,7 @@ namespace Sunisoft.IrisSkin
 			
             foreach (string strDTEName in strDTENames)
 			{
+				EnvDTE.DTE dte = null;
 				try
 				{
                     strPath = Application.StartupPath + "\\IrisMenu.dll";
@@ -65,7 +66,7 @@ namespace Sunisoft.IrisSkin
 						continue;
 					}
 
-					EnvDTE.DTE dte = Activator.CreateInstance(type) as EnvDTE.DTE;
+					dte = Activator.CreateInstance(type) as EnvDTE.DTE;
 
 					if (null != dte)
 					{
@@ -129,6 +130,10 @@ namespace Sunisoft.IrisSkin
 					// A failure here is reported and the loop goes on to the next ProgID, so the
 					// finish message still prints.
 					Console.WriteLine("Error when add component to toolbox window\r\nError message: {0}", ex.Message);
+					if (null != dte)
+					{
+						dte.Application.Quit();
+					}
 				}
 			}
             Console.WriteLine("Register finished. using /u parameter to unregister it. ");
@@ -140,6 +145,7 @@ namespace Sunisoft.IrisSkin
 			Console.WriteLine("Unregistering SUISkin for .NET component...");
             foreach (string strDTEName in strDTENames)
 			{
+				EnvDTE.DTE dte = null;
 				try
 				{
 					Type type = Type.GetTypeFromProgID(strDTEName);
@@ -148,7 +154,7 @@ namespace Sunisoft.IrisSkin
 						continue;
 					}
 
-					EnvDTE.DTE dte = Activator.CreateInstance(type) as EnvDTE.DTE;
+					dte = Activator.CreateInstance(type) as EnvDTE.DTE;
 
 					if (null != dte)
 					{
@@ -195,6 +201,10 @@ namespace Sunisoft.IrisSkin
 				catch (Exception ex)
 				{
 					Console.WriteLine("Error when remove component from toolbox window\r\nError message: {0}", ex.Message);
+					if (null != dte)
+					{
+						dte.Application.Quit();
+					}
 				}
 			}
 			Console.WriteLine("Unregistering finished");
