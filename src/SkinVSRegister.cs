@@ -164,23 +164,23 @@ namespace Sunisoft.IrisSkin
 
 						EnvDTE.ToolBox box = (EnvDTE.ToolBox) wnd.Object;
 						EnvDTE.ToolBoxTabs tabs = box.ToolBoxTabs;
-						EnvDTE.ToolBoxTab ch = null;
+						EnvDTE.ToolBoxTab tabTarget = null;
 						foreach (EnvDTE.ToolBoxTab tab in tabs)
 						{
 							if (tab.Name == "Sunisoft")
 							{
-								ch = tab;
+								tabTarget = tab;
 							}
 						}
-						if (null != ch)
+						if (null != tabTarget)
 						{
-							ch.Activate();
+							tabTarget.Activate();
 
 							dte.ExecuteCommand("View.PropertiesWindow", String.Empty);
 
-							for (int i = ch.ToolBoxItems.Count; i > 0; i--)
+							for (int i = tabTarget.ToolBoxItems.Count; i > 0; i--)
 							{
-								EnvDTE.ToolBoxItem item = ch.ToolBoxItems.Item(i);
+								EnvDTE.ToolBoxItem item = tabTarget.ToolBoxItems.Item(i);
 								string sItemName = item.Name;
 								if (sItemName == "WheelMenu" || sItemName == "MatrixMenu")
 								{
@@ -190,9 +190,9 @@ namespace Sunisoft.IrisSkin
 
 							// A count of 1 or less is treated as empty, so the tab is removed even
 							// when one item is left in it.
-							if (ch.ToolBoxItems.Count <= 1)
+							if (tabTarget.ToolBoxItems.Count <= 1)
 							{
-								ch.Delete();
+								tabTarget.Delete();
 							}
 						}
 						dte.Application.Quit();
